@@ -137,6 +137,15 @@ namespace SkladaniTextu
 		}
 		#endregion
 
+		/// <summary>
+		/// Hlavní vstupní bod aplikace.
+		/// </summary>
+		[STAThread]
+		static void Main()
+		{
+			Application.Run(new HlavniOkno());
+		}
+
 		private void HlavniOkno_Load(object sender, System.EventArgs e)
 		{
 		}
@@ -245,7 +254,7 @@ namespace SkladaniTextu
 				if ((nenasel == 0) && (prvniprazdny != 0)) { pocetnezaraditelnych++; }
 				if (nenasel == 0) { prvniprazdny = 1; }
 			}
-			while (prvni < pocetsouboru - 1);
+			while (prvni < pocetsouboru);
 
 			this.textBox1.AppendText(Environment.NewLine + "Hledání skončeno, pořadí fragmentů" + Environment.NewLine);
 			for (i = pocetnezaraditelnych; i < pocetsouboru; i++)

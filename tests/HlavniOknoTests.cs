@@ -41,7 +41,7 @@ namespace SkladaniTextu
 			File.WriteAllText(Path.Combine(adresar, nazev), obsah, win1250);
 		}
 
-		string Vypis => okno.Controls.OfType<TextBox>().Single().Text;
+		TextBox vypis => okno.Controls.OfType<TextBox>().Single();
 
 		// Stiskne tlačítko; otevře-li se dialog, napíše do něj odpověď a potvrdí ji.
 		void Klikni(string tlacitko, string odpoved = null)
@@ -71,12 +71,12 @@ namespace SkladaniTextu
 		public void VybraneFragmentySeradiAUlozeniZapiseCelyText(int nezaraditelnych, params string[] nazvy)
 		{
 			Vyber(nazvy);
-			Assert.Equal(nazvy.Select(n => Path.Combine(".", n)), okno.Controls.OfType<TextBox>().Single().Lines);
+			Assert.Equal(nazvy.Select(n => Path.Combine(".", n)), vypis.Lines);
 
 			Klikni("Spustit vyhledávání");
 			string poradi = string.Concat(new[] { "a.txt", "b.txt", "c.txt" }.Select((n, i) =>
 				(nezaraditelnych + i) + ": " + Path.Combine(".", n) + Environment.NewLine));
-			Assert.Contains("pořadí fragmentů" + Environment.NewLine + poradi + "Nezařaditelných fragmentů:" + nezaraditelnych, Vypis);
+			Assert.Contains("pořadí fragmentů" + Environment.NewLine + poradi + "Nezařaditelných fragmentů:" + nezaraditelnych, vypis.Text);
 
 			Klikni("Uložit soubor", "slozeno.txt");
 			Assert.Equal(win1250.GetBytes(text), File.ReadAllBytes(Path.Combine(adresar, "slozeno.txt")));
@@ -86,7 +86,7 @@ namespace SkladaniTextu
 		public void VyhledavaniBezVybranychSouboruNicNedela()
 		{
 			Klikni("Spustit vyhledávání");
-			Assert.Equal("", Vypis);
+			Assert.Equal("", vypis.Text);
 		}
 
 		[Fact]
@@ -95,12 +95,12 @@ namespace SkladaniTextu
 			Zapis("p.txt", text.Substring(30));
 			Vyber("a.txt", "p.txt");
 			Klikni("Spustit vyhledávání");
-			Assert.DoesNotContain("Nalezena shoda", Vypis);
+			Assert.DoesNotContain("Nalezena shoda", vypis.Text);
 
 			Zapis("p.txt", text.Substring(29));
 			Vyber("a.txt", "p.txt");
 			Klikni("Spustit vyhledávání");
-			Assert.Contains("Nalezena shoda", Vypis);
+			Assert.Contains("Nalezena shoda", vypis.Text);
 		}
 	}
 }

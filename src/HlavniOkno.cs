@@ -182,6 +182,7 @@ namespace SkladaniTextu
 			int tmp;
 			int nenasel;
 			int prvniprazdny;
+			int pridano; // předchůdci už přesunutí na pozici prvni stojí za ní v řetězci, znovu se nehledají
 			Encoding win1250 = null;
 			win1250 = Encoding.GetEncoding("windows-1250");
 
@@ -204,13 +205,14 @@ namespace SkladaniTextu
 			pocetnezaraditelnych = 0;
 			prvni = 0;
 			prvniprazdny = 0;
+			pridano = 0;
 
 			do
 			{
 				textBox1.AppendText("Hledám shodu k souboru: " + nazvysouboru[poradi[prvni]] + Environment.NewLine);
 				Application.DoEvents();
 				nenasel = 0;
-				for (i = prvni + 1; i < pocetsouboru; i++)
+				for (i = prvni + 1 + pridano; i < pocetsouboru; i++)
 				{
 					if (obsahsouboru[poradi[prvni]].Length < obsahsouboru[poradi[i]].Length) { max = obsahsouboru[poradi[i]].Length - obsahsouboru[poradi[prvni]].Length; } else { max = 0; }
 					for (j = max; j < obsahsouboru[poradi[i]].Length - 10; j++)
@@ -227,6 +229,7 @@ namespace SkladaniTextu
 								poradi[k - 1] = tmp;
 							}
 							prvniprazdny = 0;
+							pridano++;
 							nenasel = 1;
 							break;
 						}
@@ -250,6 +253,7 @@ namespace SkladaniTextu
 						}
 					}
 					prvni++;
+					pridano = 0;
 				}
 				if ((nenasel == 0) && (prvniprazdny != 0)) { pocetnezaraditelnych++; }
 				if (nenasel == 0) { prvniprazdny = 1; }
@@ -274,10 +278,12 @@ namespace SkladaniTextu
 			int i;
 			Encoding win1250 = null;
 			win1250 = Encoding.GetEncoding("windows-1250");
+			if ((pocetsouboru == 0) || (obsahsouboru[0] == null)) { return; }
 			saveFileDialog1.InitialDirectory = ".";
 			saveFileDialog1.RestoreDirectory = true;
 			if (saveFileDialog1.ShowDialog() == DialogResult.OK)
 			{
+				File.Delete(saveFileDialog1.FileName);
 				for (i = pocetnezaraditelnych; i < pocetsouboru; i++)
 				{
 					File.AppendAllText(saveFileDialog1.FileName, obsahsouboru[poradi[i]].Substring(start[poradi[i]]), win1250);

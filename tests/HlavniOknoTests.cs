@@ -25,6 +25,7 @@ namespace SkladaniTextu
 			Zapis("b.txt", text.Substring(25, 45));
 			Zapis("c.txt", text.Substring(55));
 			Zapis("x.txt", "Tento úryvek nepatří nikam, žádná shoda.");
+			Zapis("slozeno.txt", "Starý obsah, uložení ho celý přepíše.");
 			Environment.CurrentDirectory = adresar;
 			okno.Show();
 		}
@@ -43,20 +44,21 @@ namespace SkladaniTextu
 
 		TextBox vypis => okno.Controls.OfType<TextBox>().Single();
 
-		// Stiskne tlačítko; otevře-li se dialog, napíše do něj odpověď a potvrdí ji.
+		// Stiskne tlačítko; otevře-li se dialog, napíše do něj odpověď a potvrdí ji, stejně tak dotaz na přepsání souboru.
 		void Klikni(string tlacitko, string odpoved = null)
 		{
-			var casovac = new Timer { Interval = 300 };
-			casovac.Tick += (s, e) =>
+			using (var casovac = new Timer { Interval = 300 })
 			{
-				casovac.Stop();
-				Form dialog = Application.OpenForms[Application.OpenForms.Count - 1];
-				dialog.ActiveControl.Text = odpoved;
-				dialog.AcceptButton.PerformClick();
-			};
-			if (odpoved != null) { casovac.Start(); }
-			okno.Controls.OfType<Button>().Single(b => b.Text == tlacitko).PerformClick();
-			casovac.Dispose();
+				casovac.Tick += (s, e) =>
+				{
+					Form dialog = Application.OpenForms[Application.OpenForms.Count - 1];
+					if (dialog == okno) { return; }
+					if (dialog.ActiveControl is ComboBox) { dialog.ActiveControl.Text = odpoved; }
+					dialog.BeginInvoke((Action)dialog.AcceptButton.PerformClick);
+				};
+				if (odpoved != null) { casovac.Start(); }
+				okno.Controls.OfType<Button>().Single(b => b.Text == tlacitko).PerformClick();
+			}
 		}
 
 		void Vyber(params string[] nazvy)
@@ -83,10 +85,23 @@ namespace SkladaniTextu
 		}
 
 		[Fact]
-		public void VyhledavaniBezVybranychSouboruNicNedela()
+		public void VyhledavaniBezSouboruAUlozeniBezVyhledavaniNicNedelaji()
 		{
 			Klikni("Spustit vyhledávání");
 			Assert.Equal("", vypis.Text);
+
+			Vyber("a.txt", "b.txt");
+			Klikni("Uložit soubor", "nove.txt");
+			Assert.False(File.Exists(Path.Combine(adresar, "nove.txt")));
+		}
+
+		[Fact]
+		public void StejneFragmentyHledaniNezacykli()
+		{
+			Zapis("d.txt", text.Substring(0, 40));
+			Vyber("a.txt", "d.txt");
+			Klikni("Spustit vyhledávání");
+			Assert.Contains("Nezařaditelných fragmentů:0", vypis.Text);
 		}
 
 		[Fact]

@@ -183,8 +183,7 @@ namespace SkladaniTextu
 			int nenasel;
 			int prvniprazdny;
 			int pridano; // předchůdci už přesunutí na pozici prvni stojí za ní v řetězci, znovu se nehledají
-			Encoding win1250 = null;
-			win1250 = Encoding.GetEncoding("windows-1250");
+			Encoding win1250 = Encoding.GetEncoding("windows-1250");
 
 			if (pocetsouboru == 0) { return; }
 
@@ -276,8 +275,7 @@ namespace SkladaniTextu
 		private void btUloz_Click(object sender, System.EventArgs e)
 		{
 			int i;
-			Encoding win1250 = null;
-			win1250 = Encoding.GetEncoding("windows-1250");
+			Encoding win1250 = Encoding.GetEncoding("windows-1250");
 			if ((pocetsouboru == 0) || (obsahsouboru[0] == null)) { return; }
 			saveFileDialog1.InitialDirectory = ".";
 			saveFileDialog1.RestoreDirectory = true;

@@ -180,7 +180,7 @@ namespace SkladaniTextu
 			int l;
 			int max;
 			int tmp;
-			int nenasel;
+			int nasel;
 			int prvniprazdny;
 			int pridano; // předchůdci už přesunutí na pozici prvni stojí za ní v řetězci, znovu se nehledají
 			Encoding win1250 = Encoding.GetEncoding("windows-1250");
@@ -210,7 +210,7 @@ namespace SkladaniTextu
 			{
 				textBox1.AppendText("Hledám shodu k souboru: " + nazvysouboru[poradi[prvni]] + Environment.NewLine);
 				Application.DoEvents();
-				nenasel = 0;
+				nasel = 0;
 				for (i = prvni + 1 + pridano; i < pocetsouboru; i++)
 				{
 					if (obsahsouboru[poradi[prvni]].Length < obsahsouboru[poradi[i]].Length) { max = obsahsouboru[poradi[i]].Length - obsahsouboru[poradi[prvni]].Length; } else { max = 0; }
@@ -229,13 +229,13 @@ namespace SkladaniTextu
 							}
 							prvniprazdny = 0;
 							pridano++;
-							nenasel = 1;
+							nasel = 1;
 							break;
 						}
 					}
-					if (nenasel == 1) { break; }
+					if (nasel == 1) { break; }
 				}
-				if (nenasel == 0)
+				if (nasel == 0)
 				{
 					l = prvni - 1;
 					if (l >= 0)
@@ -247,15 +247,15 @@ namespace SkladaniTextu
 								&& string.Compare(obsahsouboru[poradi[l]], k, obsahsouboru[poradi[prvni]], 0, obsahsouboru[poradi[l]].Length - k) == 0)
 							{
 								this.textBox1.AppendText("Nalezena shoda: " + nazvysouboru[poradi[prvni]] + " " + nazvysouboru[poradi[l]] + Environment.NewLine);
-								nenasel = 1; start[poradi[prvni]] = obsahsouboru[poradi[l]].Length - k; break;
+								nasel = 1; start[poradi[prvni]] = obsahsouboru[poradi[l]].Length - k; break;
 							}
 						}
 					}
 					prvni++;
 					pridano = 0;
 				}
-				if ((nenasel == 0) && (prvniprazdny != 0)) { pocetnezaraditelnych++; }
-				if (nenasel == 0) { prvniprazdny = 1; }
+				if ((nasel == 0) && (prvniprazdny != 0)) { pocetnezaraditelnych++; }
+				if (nasel == 0) { prvniprazdny = 1; }
 			}
 			while (prvni < pocetsouboru);
 
